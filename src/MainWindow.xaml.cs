@@ -94,7 +94,13 @@ public partial class MainWindow : Window
     }
     private void AutoStartWallpaper()
     {
-        string saveFile = "wallpaper.txt";
+        string saveFile = Path.Combine(
+            Environment.GetFolderPath(
+                Environment.SpecialFolder.ApplicationData
+            ),
+            "ValmeVo",
+            "wallpaper.txt"
+        );
 
         if (!File.Exists(saveFile))
             return;

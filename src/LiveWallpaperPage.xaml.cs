@@ -394,7 +394,11 @@ namespace ValmeVo
             SystemParametersInfo(
                 20,
                 0,
-                string.Empty,
+                (string)Microsoft.Win32.Registry.GetValue(
+                    @"HKEY_CURRENT_USER\Control Panel\Desktop",
+                    "Wallpaper",
+                    string.Empty
+                ),
                 0x01 | 0x02
             );
         }
